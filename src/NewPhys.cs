@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class NewPhys : MonoBehaviour
+{
+    public GameObject n;
+	void Awake ()
+    {
+        CarEngine eng = GetComponent<CarEngine>();
+        OffroadCarController co = n.GetComponent<OffroadCarController>();
+        OffRoadAudio au = n.GetComponent<OffRoadAudio>();
+        Destroy(au);
+        CarEngine en = n.AddComponent<CarEngine>();
+        en = eng;
+        CarChassis ch = n.AddComponent<CarChassis>();
+        en._CC = ch;
+        ch.COM = co.CenterOfMass;
+        ch.m_RB = n.GetComponent<Rigidbody>();
+        List<wheelAxis> axises = new List<wheelAxis>();
+        List<GameObject> trailers = new List<GameObject>();
+        foreach (var i in co.Wheels)
+        {
+            WheelPhysics wp = i.wheelColliderR.gameObject.AddComponent<WheelPhysics>();
+            WheelPhysics wl = i.wheelColliderL.gameObject.AddComponent<WheelPhysics>();
+            CarChassis cc = GetComponent<CarChassis>();
+            SphereCollider s = wp.gameObject.AddComponent<SphereCollider>();
+            s.radius = 0.3f;
+            SphereCollider s1 = wl.gameObject.AddComponent<SphereCollider>();
+            s1.radius = 0.3f;
+            // Each wheel of a pair links to the other.
+            wl.oppositeWheel = wp;
+            wp.oppositeWheel = wl;
+            // Axes are added right then left for each wheel entry, so even indexes hold right
+            // wheels and odd indexes hold left wheels of entry index / 2.
+            axises.Add(new wheelAxis { wheel = wp, motor = true, streering = i.Steering });
+            axises.Add(new wheelAxis { wheel = wl, motor = true, streering = i.Steering }); 
+            if (i.most != null)
+            {
+                trailers.Add(i.most.gameObject);
+            }
+            Destroy(i.wheelColliderL);
+            Destroy(i.wheelColliderR);
+        }
+        int axById = 0;
+        foreach (var axis in axises)
+        {
+            // This snapshot is taken before the holders are created, so the new objects below are
+            // never in it and are not destroyed.
+            Transform[] t = axis.wheel.gameObject.GetComponentsInChildren<Transform>();
+            foreach (var k in t)
+            {
+                if (k != axis.wheel.gameObject.transform)
+                {
+                    Destroy(k.gameObject);
+                }
+            }
+            GameObject parent = Instantiate(new GameObject());
+            // The rotator sits under the parent, while the shaft hangs directly off the wheel
+            // object, so the mesh can turn separately from the shaft.
+            GameObject rotator = Instantiate(new GameObject());
+            GameObject child = Instantiate(new GameObject());
+            parent.name = "wheel";
+            rotator.name = "wheel";
+            child.name = "shaft";
+            parent.transform.parent = axis.wheel.gameObject.transform;
+            child.transform.parent = axis.wheel.gameObject.transform;
+            rotator.transform.parent = parent.transform;
+            parent.transform.localPosition = Vector3.zero;
+            child.transform.localPosition = Vector3.zero;
+            rotator.transform.localPosition = Vector3.zero;
+            // Even index means right wheel. For example, index 4 is the right wheel of entry 2,
+            // and index 5 is the left wheel of entry 2.
+            if (axById == 0 || axById == 2 || axById == 4 || axById == 6 || axById == 8 || axById == 10)
+            {
+                // Each linked part goes onto the right wheel's shaft of the entry with the same
+                // index.
+                if (trailers.Count > 1) { trailers[axById / 2].transform.parent = child.transform; }
+                co.Wheels[axById / 2].WheelMeshR.parent = rotator.transform;
+                co.Wheels[axById / 2].WheelMeshR.localPosition = Vector3.zero;
+            }
+            else
+            {
+                co.Wheels[axById / 2].WheelMeshL.parent = rotator.transform;
+                co.Wheels[axById / 2].WheelMeshL.localPosition = Vector3.zero;
+            }
+            axis.wheel.enabled = true;
+            axis.wheel.chasis = ch;
+            axById++;
+        }
+        ch.wheels = axises;
+        // The controller is destroyed last because the loop above still reads its Wheels list.
+        Destroy(co);
+	}	
+}
+public struct WheelHitInfo
+{
+    public Collider Collider;
+    public Vector3 Point;
+    public Vector3 Normal;
+    public Vector3 ForwardDir;
+    public Vector3 SidewaysDir;
+    public Vector3 Force;
+    public float ForwardSlip;
+    public float SidewaysSlip;
+}
