@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The car's sound; NewPhys removes it.
+/// </summary>
+public class OffRoadAudio : MonoBehaviour
+{
+}
