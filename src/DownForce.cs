@@ -6,6 +6,7 @@ public class DownForce : MonoBehaviour
 
     public float liftCoefficient;
 
+    void Awake() { body = GetComponentInParent<Rigidbody>(); }
 
     void FixedUpdate()
     {

@@ -74,7 +74,7 @@ public class NewPhys : MonoBehaviour
             {
                 // Each linked part goes onto the right wheel's shaft of the entry with the same
                 // index.
-                if (trailers.Count > 1) { trailers[axById / 2].transform.parent = child.transform; }
+                if (trailers.Count > axById / 2) { trailers[axById / 2].transform.parent = child.transform; }
                 co.Wheels[axById / 2].WheelMeshR.parent = rotator.transform;
                 co.Wheels[axById / 2].WheelMeshR.localPosition = Vector3.zero;
             }
