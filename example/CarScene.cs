@@ -98,6 +98,8 @@ public static class CarScene
 	{
 		GameObject car = Build();
 		CarChassis chassis = car.GetComponent<CarChassis>();
+		Rigidbody body = car.GetComponent<Rigidbody>();
+		Transform wing = car.GetComponentsInChildren<DownForce>()[0].transform;
 		Console.WriteLine($"NewPhys turned the car into {chassis.wheels.Count} WheelPhysics; controller left: {car.GetComponent<OffroadCarController>() != null}");
 		foreach (wheelAxis axis in chassis.wheels)
 		{
@@ -109,8 +111,7 @@ public static class CarScene
 			Vector3 downForce = Step(car);
 			if (step % 30 != 0)
 				continue;
-			Rigidbody body = car.GetComponent<Rigidbody>();
-			Console.WriteLine($"t={step * Time.deltaTime:F1}s height {car.transform.position.y:F3} velocity {body.velocity} DownForce {downForce} along wing up {car.GetComponentsInChildren<DownForce>()[0].transform.up}");
+			Console.WriteLine($"t={step * Time.deltaTime:F1}s height {car.transform.position.y:F3} velocity {body.velocity} DownForce {downForce} along wing up {wing.up}");
 			foreach (wheelAxis axis in chassis.wheels)
 			{
 				axis.wheel.GetGroundHit(out WheelHitInfo hit);

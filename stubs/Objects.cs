@@ -23,7 +23,7 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>A new root object copied from original.</summary>
+		/// <summary>A new, empty root object named after original.</summary>
 		public static GameObject Instantiate(GameObject original) => new GameObject(original.name + "(Clone)");
 
 		/// <summary>Every live GameObject or component of type T in the scene.</summary>
