@@ -85,13 +85,24 @@ public static class CarScene
 		Rigidbody body = car.GetComponent<Rigidbody>();
 		foreach (WheelPhysics wheel in car.GetComponentsInChildren<WheelPhysics>())
 			wheel.FixedUpdate();
-		Vector3 before = body.velocity;
-		foreach (DownForce downForce in car.GetComponentsInChildren<DownForce>())
-			Send(downForce, "FixedUpdate");
-		Vector3 pushed = (body.velocity - before) * body.mass / Time.deltaTime;
+		Vector3 pushed = ForceOf(body, () =>
+		{
+			foreach (DownForce downForce in car.GetComponentsInChildren<DownForce>())
+				Send(downForce, "FixedUpdate");
+		});
 		body.velocity += new Vector3(0, -9.81f, 0) * Time.deltaTime;
 		car.transform.position += body.velocity * Time.deltaTime;
 		return pushed;
+	}
+
+	/// <summary>
+	/// The force that a script's step puts on the body, read from the velocity that it adds.
+	/// </summary>
+	public static Vector3 ForceOf(Rigidbody body, Action step)
+	{
+		Vector3 before = body.velocity;
+		step();
+		return (body.velocity - before) * body.mass / Time.deltaTime;
 	}
 
 	static void Main()

@@ -18,12 +18,7 @@ public class CarTests
 	}
 
 	/// <summary>The force that one step of the wheel puts on the body.</summary>
-	Vector3 Push(WheelPhysics wheel)
-	{
-		Vector3 before = body.velocity;
-		wheel.FixedUpdate();
-		return (body.velocity - before) * body.mass / Time.deltaTime;
-	}
+	Vector3 Push(WheelPhysics wheel) => CarScene.ForceOf(body, wheel.FixedUpdate);
 
 	void Lift() => car.transform.position = new Vector3(0, 5, 0);
 
@@ -139,8 +134,7 @@ public class CarTests
 		DownForce wing = car.GetComponentsInChildren<DownForce>()[0];
 		wing.transform.rotation = Quaternion.Euler(0, 0, 30);
 		body.velocity = new Vector3(0, 0, 10);
-		CarScene.Send(wing, "FixedUpdate");
-		Vector3 pushed = (body.velocity - new Vector3(0, 0, 10)) * body.mass / Time.deltaTime;
+		Vector3 pushed = CarScene.ForceOf(body, () => CarScene.Send(wing, "FixedUpdate"));
 		Assert.Equal(0, (pushed - -0.5f * 100 * wing.transform.up).magnitude, 0.01);
 
 		DownForce loose = new GameObject("loose").AddComponent<DownForce>();
