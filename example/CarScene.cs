@@ -9,7 +9,7 @@ using UnityEngine;
 public static class CarScene
 {
 	/// <summary>
-	/// Builds the ground and a car set up with OffroadCarController, then wakes the scripts and
+	/// Builds the ground and a car set up with OffroadCarController, lets NewPhys convert it and
 	/// sets each wheel as a caller would. Returns the car.
 	/// </summary>
 	public static GameObject Build()
@@ -35,23 +35,26 @@ public static class CarScene
 				WheelMeshR = Part(car, axle + " right mesh", 0.8f, z).transform,
 				WheelMeshL = Part(car, axle + " left mesh", -0.8f, z).transform,
 				Steering = axle == "front",
-				most = Part(car, axle + " most", 0.4f, z).transform,
+				// Only the rear entry has a linked part.
+				most = axle == "rear" ? Part(car, axle + " most", 0.4f, z).transform : null,
 			});
 		}
+		// A wheel object may hold children of its own, which NewPhys replaces.
+		foreach (WheelCollider collider in car.GetComponentsInChildren<WheelCollider>())
+			Part(collider.gameObject, collider.name + " old", 0, 0);
 		car.AddComponent<OffRoadAudio>();
 		DownForce wing = Part(car, "wing", 0, -2).AddComponent<DownForce>();
 		wing.liftCoefficient = -0.5f;
 
+		// As in a loaded scene, NewPhys has its Awake once its field is set.
 		GameObject rig = new GameObject("rig");
-		rig.AddComponent<CarEngine>();
+		rig.SetActive(false);
 		rig.AddComponent<NewPhys>().n = car;
+		rig.SetActive(true);
 
-		Send(rig.GetComponent<NewPhys>(), "Awake");
-		Send(wing, "Awake");
 		WheelFriction friction = new WheelFriction { ExtremumSlip = 0.4f, ExtremumValue = 6000, AsymptoteSlip = 0.8f, AsymptoteValue = 4000 };
 		foreach (WheelPhysics wheel in car.GetComponentsInChildren<WheelPhysics>())
 		{
-			wheel.Awake();
 			wheel.WheelRadius = 0.35f;
 			wheel.SuspensionDistance = 0.3f;
 			wheel.SuspensionSpring = new CarJointSpring { Spring = 35000, Damper = 4500, TargetPosition = 0.5f };
@@ -62,10 +65,10 @@ public static class CarScene
 		return car;
 	}
 
-	static GameObject Part(GameObject car, string name, float x, float z)
+	static GameObject Part(GameObject parent, string name, float x, float z)
 	{
 		GameObject part = new GameObject(name);
-		part.transform.parent = car.transform;
+		part.transform.parent = parent.transform;
 		part.transform.localPosition = new Vector3(x, 0, z);
 		return part;
 	}

@@ -11,7 +11,6 @@ public class NewPhys : MonoBehaviour
         OffRoadAudio au = n.GetComponent<OffRoadAudio>();
         Destroy(au);
         CarEngine en = n.AddComponent<CarEngine>();
-        en = eng;
         CarChassis ch = n.AddComponent<CarChassis>();
         en._CC = ch;
         ch.COM = co.CenterOfMass;
@@ -20,6 +19,9 @@ public class NewPhys : MonoBehaviour
         List<GameObject> trailers = new List<GameObject>();
         foreach (var i in co.Wheels)
         {
+            // Kept inactive so the wheel scripts wake only once their children are built below.
+            i.wheelColliderR.gameObject.SetActive(false);
+            i.wheelColliderL.gameObject.SetActive(false);
             WheelPhysics wp = i.wheelColliderR.gameObject.AddComponent<WheelPhysics>();
             WheelPhysics wl = i.wheelColliderL.gameObject.AddComponent<WheelPhysics>();
             CarChassis cc = GetComponent<CarChassis>();
@@ -38,6 +40,10 @@ public class NewPhys : MonoBehaviour
             {
                 trailers.Add(i.most.gameObject);
             }
+            else
+            {
+                trailers.Add(null);
+            }
             Destroy(i.wheelColliderL);
             Destroy(i.wheelColliderR);
         }
@@ -46,19 +52,22 @@ public class NewPhys : MonoBehaviour
         {
             // This snapshot is taken before the holders are created, so the new objects below are
             // never in it and are not destroyed.
-            Transform[] t = axis.wheel.gameObject.GetComponentsInChildren<Transform>();
+            Transform[] t = axis.wheel.gameObject.GetComponentsInChildren<Transform>(true);
             foreach (var k in t)
             {
                 if (k != axis.wheel.gameObject.transform)
                 {
+                    // Destroy waits for the frame's end, so the old children leave the wheel now,
+                    // before its Awake reads children 0 and 1.
+                    k.parent = null;
                     Destroy(k.gameObject);
                 }
             }
-            GameObject parent = Instantiate(new GameObject());
+            GameObject parent = new GameObject();
             // The rotator sits under the parent, while the shaft hangs directly off the wheel
             // object, so the mesh can turn separately from the shaft.
-            GameObject rotator = Instantiate(new GameObject());
-            GameObject child = Instantiate(new GameObject());
+            GameObject rotator = new GameObject();
+            GameObject child = new GameObject();
             parent.name = "wheel";
             rotator.name = "wheel";
             child.name = "shaft";
@@ -70,11 +79,11 @@ public class NewPhys : MonoBehaviour
             rotator.transform.localPosition = Vector3.zero;
             // Even index means right wheel. For example, index 4 is the right wheel of entry 2,
             // and index 5 is the left wheel of entry 2.
-            if (axById == 0 || axById == 2 || axById == 4 || axById == 6 || axById == 8 || axById == 10)
+            if (axById % 2 == 0)
             {
                 // Each linked part goes onto the right wheel's shaft of the entry with the same
                 // index.
-                if (trailers.Count > axById / 2) { trailers[axById / 2].transform.parent = child.transform; }
+                if (trailers[axById / 2] != null) { trailers[axById / 2].transform.parent = child.transform; }
                 co.Wheels[axById / 2].WheelMeshR.parent = rotator.transform;
                 co.Wheels[axById / 2].WheelMeshR.localPosition = Vector3.zero;
             }
@@ -85,6 +94,7 @@ public class NewPhys : MonoBehaviour
             }
             axis.wheel.enabled = true;
             axis.wheel.chasis = ch;
+            axis.wheel.gameObject.SetActive(true);
             axById++;
         }
         ch.wheels = axises;

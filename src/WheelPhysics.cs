@@ -301,7 +301,7 @@ public class WheelPhysics : MonoBehaviour
 		/// </summary>
 		if (m_isGrounded)
         {
-			m_wheelAngularVelocity -= 0.1f + Mathf.Sign(m_forwardSlip) * ( m_forwardFriction.Evaluate(m_forwardSlip) * 4f) / (2f * Mathf.PI * m_wheelRadius) / m_wheelMass * Time.deltaTime;
+			m_wheelAngularVelocity -= Mathf.Sign(m_wheelAngularVelocity) * Mathf.Min(Mathf.Abs(m_wheelAngularVelocity), 0.1f) + Mathf.Sign(m_forwardSlip) * ( m_forwardFriction.Evaluate(m_forwardSlip) * 4f) / (2f * Mathf.PI * m_wheelRadius) / m_wheelMass * Time.deltaTime;
 		}
 		//Add motor torque
 		m_wheelAngularVelocity += m_wheelMotorTorque / m_wheelRadius / m_wheelMass * Time.deltaTime;

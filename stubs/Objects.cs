@@ -2,6 +2,7 @@
 // transforms, holding only the members that the car scripts and their host call.
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -18,13 +19,10 @@ namespace UnityEngine
 			else if (obj is GameObject gameObject)
 			{
 				gameObject.transform.parent = null;
-				foreach (Transform t in gameObject.GetComponentsInChildren<Transform>())
+				foreach (Transform t in gameObject.GetComponentsInChildren<Transform>(true))
 					GameObject.s_Scene.Remove(t.gameObject);
 			}
 		}
-
-		/// <summary>A new, empty root object named after original.</summary>
-		public static GameObject Instantiate(GameObject original) => new GameObject(original.name + "(Clone)");
 
 		/// <summary>Every live GameObject or component of type T in the scene.</summary>
 		public static T[] FindObjectsOfType<T>() where T : Object =>
@@ -35,6 +33,7 @@ namespace UnityEngine
 	{
 		internal static readonly List<GameObject> s_Scene = new List<GameObject>();
 		internal readonly List<Component> m_Components = new List<Component>();
+		bool m_ActiveSelf = true;
 
 		public GameObject(string name = "New Game Object")
 		{
@@ -45,19 +44,31 @@ namespace UnityEngine
 
 		public Transform transform { get; }
 
-		/// <summary>Adds a component without waking it: the host calls its Awake.</summary>
+		public bool activeInHierarchy => m_ActiveSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+
+		/// <summary>Activating wakes the scripts on this object and below that have not had their Awake yet.</summary>
+		public void SetActive(bool value)
+		{
+			m_ActiveSelf = value;
+			foreach (MonoBehaviour script in GetComponentsInChildren<MonoBehaviour>())
+				script.Wake();
+		}
+
+		/// <summary>Adds a component; a script on an active object has its Awake at once.</summary>
 		public T AddComponent<T>() where T : Component, new()
 		{
 			T component = new T { gameObject = this };
 			m_Components.Add(component);
+			if (component is MonoBehaviour script && activeInHierarchy)
+				script.Wake();
 			return component;
 		}
 
 		public T GetComponent<T>() => m_Components.OfType<T>().FirstOrDefault();
 
-		/// <summary>The components of type T on this object and on every descendant.</summary>
-		public T[] GetComponentsInChildren<T>() =>
-			m_Components.OfType<T>().Concat(transform.m_Children.SelectMany(c => c.gameObject.GetComponentsInChildren<T>())).ToArray();
+		/// <summary>The components of type T on this object and on every descendant, inactive ones only if asked.</summary>
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => !includeInactive && !activeInHierarchy ? new T[0] :
+			m_Components.OfType<T>().Concat(transform.m_Children.SelectMany(c => c.gameObject.GetComponentsInChildren<T>(includeInactive))).ToArray();
 	}
 
 	public class Component : Object
@@ -78,6 +89,16 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
+		bool m_Awoken;
+
+		/// <summary>Calls the script's Awake, private or not, once.</summary>
+		internal void Wake()
+		{
+			if (m_Awoken)
+				return;
+			m_Awoken = true;
+			GetType().GetMethod("Awake", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, null);
+		}
 	}
 
 	/// <summary>Place and turn of an object, relative to its parent; no scale.</summary>

@@ -30,13 +30,15 @@ public class CarTests
 		Assert.Equal(new[] { true, true, false, false }, chassis.wheels.Select(a => a.streering));
 		for (int i = 0; i < 4; i++)
 		{
-			Transform wheel = chassis.wheels[i].wheel.transform;
-			Assert.Same(chassis.wheels[i ^ 1].wheel, chassis.wheels[i].wheel.oppositeWheel);
+			WheelPhysics physics = chassis.wheels[i].wheel;
+			Transform wheel = physics.transform;
+			Assert.Same(chassis.wheels[i ^ 1].wheel, physics.oppositeWheel);
 			Assert.Equal(new[] { "wheel", "wheel", wheel.name + " mesh" }, new[] { wheel.GetChild(0), wheel.GetChild(0).GetChild(0), wheel.GetChild(0).GetChild(0).GetChild(0) }.Select(t => t.name));
-			Assert.Equal("shaft", wheel.GetChild(1).name);
-			Assert.Equal(i % 2 == 0 ? new[] { "shaft", wheel.name.Split(' ')[0] + " most" } : new[] { "shaft" }, wheel.GetChild(1).gameObject.GetComponentsInChildren<Transform>().Select(t => t.name));
+			Assert.Equal(new[] { wheel.GetChild(0), wheel.GetChild(0).GetChild(0), wheel.GetChild(1) }, new[] { physics.m_Wheelaxis, physics.m_WheelObject, physics.shaft });
+			// Only the rear entry has a linked part, which hangs on its right wheel's shaft.
+			Assert.Equal(i == 2 ? new[] { "shaft", "rear most" } : new[] { "shaft" }, wheel.GetChild(1).gameObject.GetComponentsInChildren<Transform>().Select(t => t.name));
 		}
-		Assert.Same(chassis, Object.FindObjectsOfType<NewPhys>()[0].GetComponent<CarEngine>()._CC);
+		Assert.Same(chassis, car.GetComponent<CarEngine>()._CC);
 		Assert.Same(body, chassis.m_RB);
 		Assert.Empty(car.GetComponentsInChildren<WheelCollider>());
 		Assert.Null(car.GetComponent<OffRoadAudio>());
@@ -138,7 +140,6 @@ public class CarTests
 		Assert.Equal(0, (pushed - -0.5f * 100 * wing.transform.up).magnitude, 0.01);
 
 		DownForce loose = new GameObject("loose").AddComponent<DownForce>();
-		CarScene.Send(loose, "Awake");
 		Assert.Null(Record.Exception(() => CarScene.Send(loose, "FixedUpdate")));
 	}
 
