@@ -25,10 +25,10 @@ public class WheelPhysics : MonoBehaviour
 	/// The following variables get updated by the car controller and wheel physics and are used in calculations
 	/// </summary>
 	[HideInInspector]
-	public Vector3 m_totalForce = new Vector3(0, 0, 0);		//The total force to be applied to the rigidbody
+	public Vector3 m_totalForce = Vector3.zero;		//The total force to be applied to the rigidbody
 	public Vector3 m_center;
 	[HideInInspector]
-	public Vector3 m_prevPosition = new Vector3(0, 0, 0);	//Previous position of the wheel
+	public Vector3 m_prevPosition = Vector3.zero;	//Previous position of the wheel
 	[HideInInspector]
 	public bool m_isGrounded = false;
 	private float m_wheelMotorTorque;
@@ -212,7 +212,7 @@ public class WheelPhysics : MonoBehaviour
 
         // Faces the opposite wheel, then turns 90 degrees by side: +90 for positive local x, -90
         // otherwise (including x = 0).
-        transform.rotation = Quaternion.LookRotation(oppositeWheel.m_WheelObject.position - m_WheelObject.transform.position, chasis.transform.up)
+        transform.rotation = Quaternion.LookRotation(oppositeWheel.m_WheelObject.position - m_WheelObject.position, chasis.transform.up)
             * Quaternion.Euler(0f, -90f*Mathf.Sign(-transform.localPosition.x), 0f);
 
         if (shaft != null)
@@ -236,10 +236,7 @@ public class WheelPhysics : MonoBehaviour
 	/// </summary>
 	private void UpdateSuspension()
 	{
-        bool hit = false;
-
-        if(!hit)
-		    hit = Physics.Raycast(new Ray(m_Wheelaxis.position, -m_Wheelaxis.up), out m_raycastHit, m_wheelRadius + m_suspensionDistance);
+        bool hit = Physics.Raycast(new Ray(m_Wheelaxis.position, -m_Wheelaxis.up), out m_raycastHit, m_wheelRadius + m_suspensionDistance);
 
 		if (hit)
 		{
@@ -360,7 +357,7 @@ public class WheelPhysics : MonoBehaviour
 
 		if (m_raycastHit.collider != null)
 		{
-            Gizmos.DrawLine(m_raycastHit.point, m_raycastHit.point + m_raycastHit.normal.normalized * 1 * (1+m));
+            Gizmos.DrawLine(m_raycastHit.point, m_raycastHit.point + m_raycastHit.normal.normalized * (1+m));
         }
 
 		//Draw a loop of the wheel.
@@ -369,7 +366,7 @@ public class WheelPhysics : MonoBehaviour
 		// Traces the rim as 20 segments in the local YZ plane.
 		for (int i = 1; i <= 20; ++i)
 		{
-			p = transform.TransformPoint(m_wheelRadius * new Vector3(0, Mathf.Sin((float)i / (float)20 * Mathf.PI * 2), Mathf.Cos((float)i / (float)20 * Mathf.PI * 2)));
+			p = transform.TransformPoint(m_wheelRadius * new Vector3(0, Mathf.Sin(i / 20f * Mathf.PI * 2), Mathf.Cos(i / 20f * Mathf.PI * 2)));
 			Gizmos.DrawLine(pprev, p);
 			pprev = p;
 		}
