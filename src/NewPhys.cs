@@ -6,7 +6,6 @@ public class NewPhys : MonoBehaviour
     public GameObject n;
 	void Awake ()
     {
-        CarEngine eng = GetComponent<CarEngine>();
         OffroadCarController co = n.GetComponent<OffroadCarController>();
         OffRoadAudio au = n.GetComponent<OffRoadAudio>();
         Destroy(au);
@@ -24,7 +23,6 @@ public class NewPhys : MonoBehaviour
             i.wheelColliderL.gameObject.SetActive(false);
             WheelPhysics wp = i.wheelColliderR.gameObject.AddComponent<WheelPhysics>();
             WheelPhysics wl = i.wheelColliderL.gameObject.AddComponent<WheelPhysics>();
-            CarChassis cc = GetComponent<CarChassis>();
             SphereCollider s = wp.gameObject.AddComponent<SphereCollider>();
             s.radius = 0.3f;
             SphereCollider s1 = wl.gameObject.AddComponent<SphereCollider>();
