@@ -16,34 +16,34 @@ public class NewPhys : MonoBehaviour
         ch.m_RB = n.GetComponent<Rigidbody>();
         List<wheelAxis> axises = new List<wheelAxis>();
         List<GameObject> trailers = new List<GameObject>();
-        foreach (var i in co.Wheels)
+        foreach (var entry in co.Wheels)
         {
             // Kept inactive so the wheel scripts wake only once their children are built below.
-            i.wheelColliderR.gameObject.SetActive(false);
-            i.wheelColliderL.gameObject.SetActive(false);
-            WheelPhysics wp = i.wheelColliderR.gameObject.AddComponent<WheelPhysics>();
-            WheelPhysics wl = i.wheelColliderL.gameObject.AddComponent<WheelPhysics>();
-            SphereCollider s = wp.gameObject.AddComponent<SphereCollider>();
+            entry.wheelColliderR.gameObject.SetActive(false);
+            entry.wheelColliderL.gameObject.SetActive(false);
+            WheelPhysics wr = entry.wheelColliderR.gameObject.AddComponent<WheelPhysics>();
+            WheelPhysics wl = entry.wheelColliderL.gameObject.AddComponent<WheelPhysics>();
+            SphereCollider s = wr.gameObject.AddComponent<SphereCollider>();
             s.radius = 0.3f;
             SphereCollider s1 = wl.gameObject.AddComponent<SphereCollider>();
             s1.radius = 0.3f;
             // Each wheel of a pair links to the other.
-            wl.oppositeWheel = wp;
-            wp.oppositeWheel = wl;
+            wl.oppositeWheel = wr;
+            wr.oppositeWheel = wl;
             // Axes are added right then left for each wheel entry, so even indexes hold right
             // wheels and odd indexes hold left wheels of entry index / 2.
-            axises.Add(new wheelAxis { wheel = wp, motor = true, streering = i.Steering });
-            axises.Add(new wheelAxis { wheel = wl, motor = true, streering = i.Steering }); 
-            if (i.most != null)
+            axises.Add(new wheelAxis { wheel = wr, motor = true, streering = entry.Steering });
+            axises.Add(new wheelAxis { wheel = wl, motor = true, streering = entry.Steering }); 
+            if (entry.most != null)
             {
-                trailers.Add(i.most.gameObject);
+                trailers.Add(entry.most.gameObject);
             }
             else
             {
                 trailers.Add(null);
             }
-            Destroy(i.wheelColliderL);
-            Destroy(i.wheelColliderR);
+            Destroy(entry.wheelColliderL);
+            Destroy(entry.wheelColliderR);
         }
         int axById = 0;
         foreach (var axis in axises)
@@ -65,15 +65,15 @@ public class NewPhys : MonoBehaviour
             // The rotator sits under the parent, while the shaft hangs directly off the wheel
             // object, so the mesh can turn separately from the shaft.
             GameObject rotator = new GameObject();
-            GameObject child = new GameObject();
+            GameObject shaft = new GameObject();
             parent.name = "wheel";
             rotator.name = "wheel";
-            child.name = "shaft";
+            shaft.name = "shaft";
             parent.transform.parent = axis.wheel.gameObject.transform;
-            child.transform.parent = axis.wheel.gameObject.transform;
+            shaft.transform.parent = axis.wheel.gameObject.transform;
             rotator.transform.parent = parent.transform;
             parent.transform.localPosition = Vector3.zero;
-            child.transform.localPosition = Vector3.zero;
+            shaft.transform.localPosition = Vector3.zero;
             rotator.transform.localPosition = Vector3.zero;
             // Even index means right wheel. For example, index 4 is the right wheel of entry 2,
             // and index 5 is the left wheel of entry 2.
@@ -81,7 +81,7 @@ public class NewPhys : MonoBehaviour
             {
                 // Each linked part goes onto the right wheel's shaft of the entry with the same
                 // index.
-                if (trailers[axById / 2] != null) { trailers[axById / 2].transform.parent = child.transform; }
+                if (trailers[axById / 2] != null) { trailers[axById / 2].transform.parent = shaft.transform; }
                 co.Wheels[axById / 2].WheelMeshR.parent = rotator.transform;
                 co.Wheels[axById / 2].WheelMeshR.localPosition = Vector3.zero;
             }
